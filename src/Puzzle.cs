@@ -150,6 +150,7 @@ public class Puzzle
         for (int i = 0; i < shipInterfaces.Length; i++)
         {
             shipInputsNeededRaw[i] = shipInterfaces[i].inputOutputType == InputOutputType.Input;
+            puzzleInstance.ShipInterfaces[i].SetInterface(shipInterfaces[i]);
         }
     }
 

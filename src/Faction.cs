@@ -1,0 +1,5 @@
+public enum Faction
+{
+    REBEL,
+    IMPERIAL
+}
