@@ -81,6 +81,16 @@ public class DialogDisplayManager : MonoBehaviour
 
 	private void DespawnOffscreenMessages()
 	{
+		for (var i = _messages.Count - 1; i >= 0; i--)
+		{
+			if (RectOverlaps(_messages[i], _viewPort))
+			{
+				continue;
+			}
+
+			Destroy(_messages[i].gameObject);
+			_messages.RemoveAt(i);
+		}
 	}
 
 	private void ClearDialog()

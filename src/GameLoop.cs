@@ -385,7 +385,7 @@ public class GameLoop : MonoBehaviour
 
     IEnumerator DoNewItem()
     {
-        yield return null;
+        yield return inventory.AddNewItem(ItemGenerator.instance.GenerateItem());
     }
 
     IEnumerator ShowShipLeave()

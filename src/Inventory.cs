@@ -1,8 +1,10 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
 /// Holds the items of the inventory, of the puzzle grid and of the NEW slot. Drag and drop swaps
-/// two slots' items, and every change of the grid rates the puzzle again.
+/// two slots' items, every change of the grid rates the puzzle again, and a new item goes into a
+/// free inventory slot or, when none is free, into the one the player discards.
 /// </summary>
 public class Inventory : MonoBehaviour
 {
@@ -14,11 +16,13 @@ public class Inventory : MonoBehaviour
     private ItemAsset[] newItems = new ItemAsset[1];
 
     private Puzzle puzzle;
+    private int discardedIndex;
 
     private void Awake()
     {
         inventoryItems = new ItemAsset[inventorySize];
         UIInterface.OnDragAndDropPerformed += OnDragAndDropPerformed;
+        UIInterface.OnItemDiscarted += OnItemDiscarted;
     }
 
     /// <summary>
@@ -33,6 +37,32 @@ public class Inventory : MonoBehaviour
             SetItem(UIInterface.SlotType.PUZZLE, i, startItems[i]);
         }
         UpdatePuzzleResult();
+    }
+
+    /// <summary>
+    /// Shows the item in the NEW slot, then moves it into the first empty inventory slot; with
+    /// none empty, waits for the player to pick the slot whose item it replaces.
+    /// </summary>
+    public IEnumerator AddNewItem(ItemAsset item)
+    {
+        SetItem(UIInterface.SlotType.NEW, 0, item);
+
+        int index = System.Array.IndexOf(inventoryItems, null);
+        if (index < 0)
+        {
+            discardedIndex = -1;
+            UIInterface.OnItemAddToFullInventory?.Invoke();
+            yield return new WaitUntil(() => discardedIndex >= 0);
+            index = discardedIndex;
+        }
+
+        SetItem(UIInterface.SlotType.INVENTORY, index, item);
+        SetItem(UIInterface.SlotType.NEW, 0, null);
+    }
+
+    private void OnItemDiscarted(UIInterface.ItemSlotInfo slot)
+    {
+        discardedIndex = slot.Index;
     }
 
     /// <summary>

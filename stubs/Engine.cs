@@ -54,6 +54,7 @@ namespace UnityEngine
             ToDestroy.Clear();
             pendingLoad = null;
             pointerTarget = null;
+            QuitRequested = false;
             _building = true;
             try
             {
@@ -177,8 +178,8 @@ namespace UnityEngine
         /// </summary>
         public static void RunConsole(string firstScene, TextReader input)
         {
-            QuitRequested = false;
             LoadScene(firstScene);
+            Frame();
             string line;
             while (!QuitRequested && (line = input.ReadLine()) != null)
             {
