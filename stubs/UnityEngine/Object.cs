@@ -131,7 +131,7 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
 
         public Vector3 position
         {
