@@ -257,14 +257,14 @@ public class Puzzle
     }
 
     /// <summary>
-    /// An input counts only on an exact element match; its view lights and its unmet flag clears.
-    /// Ship outputs and mismatches are ignored.
+    /// An input counts on any element unless restricted, then only on an exact element match; its
+    /// view lights and its unmet flag clears. Ship outputs and mismatches are ignored.
     /// </summary>
     private void HandleInputToShip(Element element, int shipInterfaceSlot)
     {
         ElementInterface interf = this.shipInterfaces[shipInterfaceSlot];
 
-        if (interf.inputOutputType == InputOutputType.Input && interf.element == element)
+        if (interf.inputOutputType == InputOutputType.Input && (!interf.restrictToElement || interf.element == element))
         {
             puzzleInstance.ShipInterfaces[shipInterfaceSlot].UpdateView(true);
             shipInputsFulfilled[shipInterfaceSlot] = false;
@@ -405,11 +405,12 @@ public class Puzzle
             return activatedOutputs;
 
         ElementInterface inputInterface = items[itemSide.itemIndex].ItemInterfaces.GetInterfaceOfDirection(itemSide.direction);
-        // The side must accept input and, if restricted, match the arriving element; otherwise
-        // nothing propagates.
+        // The side must accept input, still be unassigned and, if restricted, match the arriving
+        // element; otherwise nothing propagates.
         if (inputInterface.inputOutputType != InputOutputType.Input &&
             inputInterface.inputOutputType != InputOutputType.InputOutput || (
-            inputInterface.restrictToElement && inputInterface.element != itemSide.element))
+            inputInterface.restrictToElement && inputInterface.element != itemSide.element) ||
+            flowData[itemSide.itemIndex].assignedElementsToDirection[(int)itemSide.direction] != Element.None)
         {
             return activatedOutputs;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static Puzzle;
@@ -74,6 +75,40 @@ public class PuzzleTests
 
         Puzzle wrongInput = Shown((BorderSlot.TopCenter, false, Element.Blue), (BorderSlot.BottomCenter, true, Element.Blue));
         Assert.Equal(Result.VeryBad, wrongInput.CalculateFlow(chain));
+
+        Puzzle anyElement = Shown((BorderSlot.TopCenter, false, Element.Blue), (BorderSlot.BottomCenter, true, Element.None));
+        anyElement.bottomCenter.restrictToElement = false;
+        anyElement.Setup(PuzzleInstance.instance);
+        Assert.Equal(Result.VeryGood, anyElement.CalculateFlow(chain));
+    }
+
+    /// <summary>
+    /// An item whose sides take the given types, all on one internal connection.
+    /// </summary>
+    static ItemAsset Item(params (Direction side, InputOutputType type)[] sides)
+    {
+        object interfaces = new ItemAsset.ItemInterface();
+        foreach (var (side, type) in sides)
+            typeof(ItemAsset.ItemInterface).GetField(side.ToString().ToLower()).SetValue(interfaces, new ElementInterface { inputOutputType = type });
+        var connection = new ItemAsset.InternalConnection { connectedInterfaces = sides.Select(s => s.side).ToArray() };
+        return Scenes.Set(ScriptableObject.CreateInstance<ItemAsset>(), ("itemInterface", interfaces), ("internalConnections", new[] { connection }));
+    }
+
+    [Fact]
+    public void TraceEndsOnAClosedLoopOfItems()
+    {
+        Puzzle puzzle = Shown((BorderSlot.LeftTop, false, Element.Blue), (BorderSlot.RightCenter, true, Element.Blue));
+        // 0 feeds 1, 1 feeds 4, 4 feeds 3 and 5, and 3 feeds 0 again, whose output feeds 1 once more.
+        ItemAsset[] loop = Grid(
+            (0, Item((Direction.Left, InputOutputType.InputOutput), (Direction.Bottom, InputOutputType.InputOutput), (Direction.Right, InputOutputType.Output))),
+            (1, Item((Direction.Left, InputOutputType.Input), (Direction.Bottom, InputOutputType.Output))),
+            (4, Item((Direction.Top, InputOutputType.Input), (Direction.Left, InputOutputType.Output), (Direction.Right, InputOutputType.Output))),
+            (3, Item((Direction.Right, InputOutputType.Input), (Direction.Top, InputOutputType.Output))),
+            (5, Row));
+
+        Task<Result> trace = Task.Run(() => puzzle.CalculateFlow(loop));
+        Assert.True(trace.Wait(5000), "the trace never ends");
+        Assert.Equal("water", Play.Sprite("ShipInterface4"));
     }
 
     [Fact]
