@@ -55,9 +55,10 @@ namespace UnityEngine
 
         internal static void Fill(object o, JsonElement json)
         {
+            List<FieldInfo> fields = Fields(o.GetType()).ToList();
             foreach (JsonProperty property in json.EnumerateObject())
             {
-                FieldInfo f = Fields(o.GetType()).FirstOrDefault(x => x.Name == property.Name);
+                FieldInfo f = fields.FirstOrDefault(x => x.Name == property.Name);
                 f?.SetValue(o, Read(property.Value, f.FieldType, f.GetValue(o)));
             }
         }
