@@ -52,7 +52,7 @@ public class Puzzle
     private PuzzleInstance puzzleInstance;
 
     private ElementInterface[] shipInterfaces;
-    private bool[] shipInputsFulfilled;
+    private bool[] shipInputsUnmet;
     private bool[] shipInputsNeededRaw;
 
     private ItemAsset[] items;
@@ -185,7 +185,7 @@ public class Puzzle
 
         // A copy is taken so each run starts with every needed ship input still unmet;
         // HandleInputToShip clears the flags it reaches.
-        this.shipInputsFulfilled = (bool[])shipInputsNeededRaw.Clone();
+        this.shipInputsUnmet = (bool[])shipInputsNeededRaw.Clone();
         SetAllShipInputsAsInactive();
 
         List<ActiveItemSide> activeSides = new List<ActiveItemSide>();
@@ -203,10 +203,9 @@ public class Puzzle
             {
                 foreach (ActiveItemSide newOutput in GetAllNewActiveOutputsFromInput(side))
                 {
-                    int sidebordertomove = 0;
-                    if (TryGetSideBorderIndex(newOutput, out sidebordertomove))
+                    if (TryGetSideBorderIndex(newOutput, out int borderIndex))
                     {
-                        HandleInputToShip(newOutput.element, sidebordertomove);
+                        HandleInputToShip(newOutput.element, borderIndex);
                         continue;
                     }
                     // Outputs that do not reach the border target the neighbour cell; that cell
@@ -217,13 +216,13 @@ public class Puzzle
             sidesToActivate = activeSides;
         }
 
-        // Counts ship inputs that are still unmet, because fulfilled slots are set to false.
-        int inputsFilled = 0;
-        foreach (bool shipInputForIndex in shipInputsFulfilled)
+        // Counts ship inputs that are still unmet.
+        int inputsUnmet = 0;
+        foreach (bool shipInputUnmet in shipInputsUnmet)
         {
-            if (shipInputForIndex)
+            if (shipInputUnmet)
             {
-                inputsFilled++;
+                inputsUnmet++;
             }
         }
 
@@ -235,7 +234,7 @@ public class Puzzle
         }
         // No unmet inputs: Good, or VeryGood if fewer items were used than at start. Any unmet
         // input: Bad, or VeryBad when fewer items were used.
-        if (inputsFilled == 0)
+        if (inputsUnmet == 0)
         {
             if (usedItemNumb < itemsAtStart)
             {
@@ -267,7 +266,7 @@ public class Puzzle
         if (interf.inputOutputType == InputOutputType.Input && (!interf.restrictToElement || interf.element == element))
         {
             puzzleInstance.ShipInterfaces[shipInterfaceSlot].UpdateView(true);
-            shipInputsFulfilled[shipInterfaceSlot] = false;
+            shipInputsUnmet[shipInterfaceSlot] = false;
         }
     }
 
