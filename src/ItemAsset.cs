@@ -197,13 +197,13 @@ public class ItemAsset : ScriptableObject
     {
         if (IsSpecial())
         {
-            bool isSomethingintTheString = false;
-            foreach (var item in elementsInPipes)
+            bool isSomethingInThePipes = false;
+            foreach (var element in elementsInPipes)
             {
-                if (item != Puzzle.Element.None)
-                    isSomethingintTheString = true;
+                if (element != Puzzle.Element.None)
+                    isSomethingInThePipes = true;
             }
-            if (isSomethingintTheString)
+            if (isSomethingInThePipes)
                 return 1;
             return 0;
         }
