@@ -20,11 +20,7 @@ public class PuzzleGenerator : MonoBehaviour
     {
         Puzzle.ElementInterface[] interfaces = new Puzzle.ElementInterface[12];
 
-        ItemAsset[] necesseryItems;
-        
         PuzzleLayout layout = GetLayout(difficulty);
-
-        necesseryItems = layout.necesseryItems;
 
         for (int i = 0; i < layout.inOutPuts.Length; i++)
         {
@@ -49,7 +45,7 @@ public class PuzzleGenerator : MonoBehaviour
             interfaces[index].restrictToElement = true;
             interfaces[index].element = point.element;
         }
-        return new Puzzle(interfaces, necesseryItems);
+        return new Puzzle(interfaces, layout.necesseryItems);
     }
 
     private PuzzleLayout GetLayout(Difficulty difficulty)
