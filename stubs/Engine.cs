@@ -301,9 +301,8 @@ namespace UnityEngine
             Type type = b.GetType();
             if (!Methods.TryGetValue((type, message), out MethodInfo method))
             {
-                const BindingFlags flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
                 for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    method = t.GetMethod(message, flags, null, Type.EmptyTypes, null);
+                    method = t.GetMethod(message, Serializer.Declared, null, Type.EmptyTypes, null);
                 Methods[(type, message)] = method;
             }
             try
@@ -339,10 +338,10 @@ namespace UnityEngine
                             co.stack.Push(nested);
                             break;
                         case Coroutine other:
-                            co.stack.Push(Until(() => other.done));
+                            co.stack.Push(new WaitUntil(() => other.done));
                             break;
                         case AsyncOperation load:
-                            co.stack.Push(Until(() => load.isDone));
+                            co.stack.Push(new WaitUntil(() => load.isDone));
                             break;
                         default:
                             return;
@@ -354,12 +353,6 @@ namespace UnityEngine
                 co.done = true;
                 Report(e);
             }
-        }
-
-        private static IEnumerator Until(Func<bool> condition)
-        {
-            while (!condition())
-                yield return null;
         }
 
         private static void Kill(GameObject go)

@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     internal static class Serializer
     {
-        private const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        internal const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         internal static IEnumerable<FieldInfo> AllFields(Type type)
         {
